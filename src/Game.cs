@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TBPacket;
 using UnityEngine;
 
 #if (UNITY_ANDROID || UNITY_IOS)

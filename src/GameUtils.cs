@@ -1,5 +1,4 @@
 using UnityEngine;
-using TBPacket;
 
 public class GameUtils {
 

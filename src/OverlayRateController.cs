@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Shared;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
 

@@ -1,0 +1,6 @@
+
+public class Level {
+	public string id;
+	public float time;
+	public int coins;
+}

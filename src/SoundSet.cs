@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class SoundSet {
+	public string name;
+	public AudioClip sound;
+}
