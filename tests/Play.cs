@@ -9,6 +9,8 @@ using UnityEngine;
 public static class Play
 {
     static Process server;
+    /// <summary>The stand-in server's port for this run: a free one, so runs side by side don't meet.</summary>
+    public static readonly int Port = FreePort();
     public static readonly string Root = Path.Combine(Path.GetTempPath(), "bgtests-" + Environment.ProcessId);
 
     /// <summary>Starts the stand-in server once for the whole run (or again after StopServer).</summary>
@@ -18,6 +20,7 @@ public static class Play
         var dir = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../stubs/server"));
         var info = new ProcessStartInfo("node", "server.js") { WorkingDirectory = dir, RedirectStandardOutput = true, RedirectStandardError = true };
         info.Environment["BG_START_DELAY"] = "1000";
+        info.Environment["BG_PORT"] = Port.ToString();
         server = Process.Start(info);
         var ready = new ManualResetEventSlim();
         server.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains("listening")) ready.Set(); };
@@ -43,7 +46,20 @@ public static class Play
         Environment.SetEnvironmentVariable("BG_DATA", data);
         Environment.SetEnvironmentVariable("BG_DEVICE", "device-" + name);
         Environment.SetEnvironmentVariable("BG_FB_TOKEN", token ?? "token" + name + Environment.ProcessId);
+        Environment.SetEnvironmentVariable("BG_GRAPH_URL", "http://127.0.0.1:" + Port);
         Host.Start();
+        // Settings.json names the usual port; this run's server listens on its own.
+        foreach (var key in new[] { "serverUrl", "avatarUrl", "desktopAuthUrl" })
+            GameSettings.pack.SetField(key, GameSettings.pack[key].str.Replace(":5150", ":" + Port));
+    }
+
+    static int FreePort()
+    {
+        var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
     }
 
     /// <summary>Ends the running game: the connection closes and every object is destroyed.</summary>

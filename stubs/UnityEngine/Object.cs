@@ -80,6 +80,7 @@ namespace UnityEngine
                 {
                     object v = f.GetValue(c);
                     if (v is Object o && map.TryGetValue(o, out var n)) f.SetValue(c, n);
+                    else if (v is Events.UnityEvent) f.SetValue(c, new Events.UnityEvent());
                     else if (v is IList list && f.FieldType.IsGenericType && !f.FieldType.IsArray)
                     {
                         var nl = (IList)Activator.CreateInstance(f.FieldType);
