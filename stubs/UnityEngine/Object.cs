@@ -67,6 +67,7 @@ namespace UnityEngine
                 cc.gameObject = go;
                 cc.awoken = cc.started = false;
                 go.components.Add(cc);
+                PlayerLoop.Added(cc, false);
                 map[c] = cc;
             }
             foreach (var child in src.transform.children.ToList()) CopyTree(child.gameObject, go.transform, map);
@@ -236,8 +237,7 @@ namespace UnityEngine
             if (p != null) p.children.Add(this);
             else if (!gameObject.asset) PlayerLoop.roots.Add(gameObject);
             if (worldPositionStays) position = world;
-            if (p != null && p.gameObject.asset != gameObject.asset) PlayerLoop.ActiveChanged(gameObject, was);
-            else if (was != gameObject.activeInHierarchy) PlayerLoop.ActiveChanged(gameObject, was);
+            PlayerLoop.ActiveChanged(gameObject, was);
         }
 
         /// <summary>A child by name or path (a/b), or null.</summary>

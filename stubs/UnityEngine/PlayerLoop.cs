@@ -139,11 +139,13 @@ namespace UnityEngine
             return result;
         }
 
-        internal static void Added(Component c)
+        /// <summary>A new component: it gets its calls once its object is in the scene (not an asset).</summary>
+        internal static void Added(Component c, bool wake = true)
         {
+            if (c.gameObject.asset) return;
             live.Add(c);
-            if (building != null && !c.gameObject.asset) building.Add(c);
-            else if (c.gameObject.activeInHierarchy) Wake(c);
+            if (building != null) building.Add(c);
+            else if (wake && c.gameObject.activeInHierarchy) Wake(c);
         }
 
         /// <summary>Awake then OnEnable; public fields still null are filled with blank objects first,
