@@ -54,11 +54,12 @@ public static partial class Host
     static GameObject Need(string[] words, int i) =>
         Find(words[i]) ?? throw new ArgumentException("no active object " + words[i]);
 
-    /// <summary>An active object by name or by the end of its path (Parent/Child).</summary>
+    /// <summary>An active object by name or by the end of its path (Parent/Child); of several, the
+    /// last, which is drawn on top.</summary>
     public static GameObject Find(string path)
     {
         var parts = path.Split('/');
-        return All().FirstOrDefault(t => Matches(t, parts, parts.Length - 1))?.gameObject;
+        return All().LastOrDefault(t => Matches(t, parts, parts.Length - 1))?.gameObject;
     }
 
     static bool Matches(Transform t, string[] parts, int i) =>
@@ -74,7 +75,7 @@ public static partial class Host
         foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(new PointerEventData { pointerPress = go });
         EasyTouch.RaiseTap(go);
         var button = go.GetComponents<Button>().FirstOrDefault();
-        if (button != null && button.interactable) button.onClick.Invoke();
+        if (button != null && button.enabled && button.interactable) button.onClick.Invoke();
     }
 
     /// <summary>As a button wired in the inspector: a public method of a component of the object.</summary>

@@ -145,6 +145,8 @@ public class DashboardMainController : MonoBehaviour
     {
         selectedLevel = string.Empty;
         opponent = null;
+        User.hasDirectMatch = false;
+        User.hasDirectMatchAccepted = false;
     }
 
     void Start()

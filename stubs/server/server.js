@@ -48,9 +48,10 @@ const posture = u => ({ type: 'postureArrived', userinfo: { state: u.game ? 'gam
 function unqueue(u) {
   for (const q of Object.values(queues)) if (q.includes(u)) q.splice(q.indexOf(u), 1);
 }
-// Pending direct-match requests of u end: its friends hear the owner gave up, its challengers a decline.
-function dropRequests(u) {
-  for (const r of [...requests.values()]) if (r.from === u || r.to === u) {
+// Pending direct-match requests of u end: its friends hear the owner gave up, its challengers (unless
+// only u's own requests end) a decline.
+function dropRequests(u, own) {
+  for (const r of [...requests.values()]) if (r.from === u || (!own && r.to === u)) {
     requests.delete(r.id);
     if (r.from === u) send(r.to, { type: 'dmRequestOwnerGaveUp' }); else send(r.from, { type: 'dmRequestDeclined' });
   }
@@ -198,7 +199,9 @@ const handlers = {
     q.push(u);
     log('match waiting', u.facebook_id, d.level);
   },
-  abortMatching: unqueue,
+  // Leaving the matching screen: the client sends this after a random or a direct request (going
+  // back to Friends it has already cleared its direct-match flag, so abortDirectMatching may not come).
+  abortMatching(u) { unqueue(u); dropRequests(u, true); },
   directmatch(u, d) {
     const f = users.get(String(d.opponentfbid)), level = levelOf(d.level);
     if (!level || u.game) return;
@@ -210,7 +213,8 @@ const handlers = {
   },
   dmRequestAccepted(u, d) {
     const r = requests.get(String(d.dmrequestid));
-    if (!r || r.to !== u) return;
+    // A request already withdrawn: the notice sent then found no matching screen, so it is repeated.
+    if (!r || r.to !== u) return send(u, { type: 'dmRequestOwnerGaveUp' });
     requests.delete(r.id);
     if (!r.from.socket || r.from.game || u.game) return send(u, { type: 'dmRequestOwnerGaveUp' });
     startGame(r.from, u, r.level);
@@ -222,7 +226,7 @@ const handlers = {
     send(r.from, { type: 'dmRequestDeclined' });
     log('direct match declined', u.facebook_id);
   },
-  abortDirectMatching: dropRequests,
+  abortDirectMatching: u => dropRequests(u, true),
   getOnlineFriends(u, d) {
     send(u, { type: 'appFriendsDataArrived', appFriendsData: knownIds(d).filter(f => f !== u && f.socket).map(profile) });
   },
