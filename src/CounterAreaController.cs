@@ -6,9 +6,6 @@ public class CounterAreaController : MonoBehaviour {
     private Image masker;
 
     void Awake () {
-		// The state is forced to "created" just before the check, so the else branch is never
-		// reached.
-		Game.state = "created";
 		if(Game.state == "created") {
            masker = this.transform.FindChild("Masker").gameObject.GetComponent<Image>();
             this.gameObject.SetActive(true);
