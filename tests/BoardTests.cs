@@ -22,9 +22,7 @@ public class BoardTests
     /// the dashboard does once the game is created.</summary>
     static Peer Match(string name)
     {
-        Play.Start(name);
-        Assert.True(Play.InScene("LoginScene"));
-        Host.Press(Host.Find("Login"), "facebookConnectClicked", null);
+        Play.SignIn(name);
         Assert.True(Play.InScene("DashboardScene"));
         var peer = new Peer("peer" + name + Environment.ProcessId);
         string old = Game.id;

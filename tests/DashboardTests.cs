@@ -13,9 +13,7 @@ public class DashboardTests
 
     static void SignIn(string name)
     {
-        Play.Start(name);
-        Assert.True(Play.InScene("LoginScene"));
-        Host.Press(Host.Find("Login"), "facebookConnectClicked", null);
+        Play.SignIn(name);
         Assert.True(Play.InScene("DashboardScene"));
         Play.Wait(0.5f);
     }

@@ -62,6 +62,14 @@ public static class Play
         return port;
     }
 
+    /// <summary>A fresh start that reaches LoginScene and presses the Facebook button there.</summary>
+    public static void SignIn(string name)
+    {
+        Start(name);
+        Xunit.Assert.True(InScene("LoginScene"));
+        Host.Press(Host.Find("Login"), "facebookConnectClicked", null);
+    }
+
     /// <summary>Ends the running game: the connection closes and every object is destroyed.</summary>
     public static void Stop()
     {

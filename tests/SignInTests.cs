@@ -8,19 +8,12 @@ public class SignInTests
 {
     public SignInTests() => Play.Server();
 
-    static void SignIn(string name)
-    {
-        Play.Start(name);
-        Assert.True(Play.InScene("LoginScene"));
-        Host.Press(Host.Find("Login"), "facebookConnectClicked", null);
-    }
-
     static string Text(string path) => Host.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
 
     [Fact]
     public void FacebookLoginStoresTheCredentialsAndTheRouterReachesTheDashboard()
     {
-        SignIn("login");
+        Play.SignIn("login");
         Assert.True(Play.InScene("DashboardScene"));
         Assert.Equal("token" + "login" + System.Environment.ProcessId, Storage.getdata("authkey"));
         Assert.Equal("n", Storage.getdata("isdebug"));
@@ -42,7 +35,7 @@ public class SignInTests
         System.Environment.SetEnvironmentVariable("BG_FB_CANCEL", "1");
         try
         {
-            SignIn("cancel");
+            Play.SignIn("cancel");
             var button = Host.Find("fbbutton").GetComponent<UnityEngine.UI.Button>();
             Assert.False(button.interactable);
             Assert.True(Play.Until(() => button.interactable));
@@ -56,7 +49,7 @@ public class SignInTests
     [Fact]
     public void ASecondDeviceIsToldTheAccountIsInUseAndGetsInWhenTheOtherIsClosed()
     {
-        SignIn("twice");
+        Play.SignIn("twice");
         Assert.True(Play.InScene("DashboardScene"));
         string token = Storage.getdata("authkey");
         Play.Stop();
@@ -87,7 +80,7 @@ public class SignInTests
     [Fact]
     public void WithTheServerDownTheRouterOpensTheInternetSceneWhichReturnsToTheRouter()
     {
-        SignIn("down");
+        Play.SignIn("down");
         Assert.True(Play.InScene("DashboardScene"));
         Play.StopServer();
         try
