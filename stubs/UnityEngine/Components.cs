@@ -46,12 +46,9 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public float speed = 1;
-        public void Play(string state) { }
         readonly System.Collections.Generic.Dictionary<string, int> ints = new System.Collections.Generic.Dictionary<string, int>();
         public void SetInteger(string name, int value) => ints[name] = value;
         public int GetInteger(string name) => ints.TryGetValue(name, out var v) ? v : 0;
-        public void SetFloat(string name, float value) { }
     }
 
     public class AudioSource : Behaviour
@@ -62,7 +59,6 @@ namespace UnityEngine
         public void Play() => isPlaying = true;
         public void Pause() => isPlaying = false;
         public void UnPause() => isPlaying = true;
-        public void Stop() => isPlaying = false;
     }
 
     public class Collider2D : Behaviour

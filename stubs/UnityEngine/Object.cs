@@ -99,7 +99,6 @@ namespace UnityEngine
         public bool activeSelf { get; internal set; } = true;
         public Transform transform => (Transform)components[0];
         public GameObject gameObject => this;
-        public string tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name)
@@ -144,8 +143,6 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() => components.Where(x => !x.destroyed).OfType<T>().ToArray();
 
-        public T GetComponentInChildren<T>() => (T)(object)transform.Walk().SelectMany(t => t.gameObject.components).FirstOrDefault(x => x is T && !x.destroyed);
-
         public void SendMessage(string methodName) => SendMessage(methodName, null);
 
         /// <summary>Calls the method on every component of the object that has it.</summary>
@@ -165,10 +162,8 @@ namespace UnityEngine
         internal bool awoken, started;
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
         public void SendMessage(string methodName, object value) => gameObject.SendMessage(methodName, value);
         public new string name { get => gameObject.name; set => gameObject.name = value; }
@@ -193,9 +188,6 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName) =>
             StartCoroutine((IEnumerator)PlayerLoop.Find(GetType(), methodName, 0).Invoke(this, null));
-
-        public void StopCoroutine(string methodName) => PlayerLoop.coroutines.RemoveAll(c => c.owner == this && c.method == methodName);
-        public void StopAllCoroutines() => PlayerLoop.coroutines.RemoveAll(c => c.owner == this);
     }
 
     public class Transform : Component, IEnumerable

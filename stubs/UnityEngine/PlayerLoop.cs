@@ -18,7 +18,7 @@ namespace UnityEngine
     {
         internal class Routine
         {
-            public MonoBehaviour owner; public string method; public Coroutine handle = new Coroutine();
+            public MonoBehaviour owner; public Coroutine handle = new Coroutine();
             public Stack<IEnumerator> stack = new Stack<IEnumerator>(); public Func<bool> waitUntil; public bool atEndOfFrame;
         }
 
@@ -256,7 +256,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator e)
         {
-            var r = new Routine { owner = owner, method = e.GetType().Name.Split('>')[0].TrimStart('<') };
+            var r = new Routine { owner = owner };
             r.stack.Push(e);
             coroutines.Add(r);
             Step(r);
