@@ -180,9 +180,11 @@ public class BoardTests
         Assert.Equal(200, (int)end["levelCoins"].n);
         Assert.Equal((Localization.get("result_box_lose_title"), GameUtils.formatUserCoin(4800), 1), Result());
 
-        // Carrying on returns to the dashboard.
+        // Carrying on returns to the dashboard, which shows the interstitial once after a game.
+        Assert.Equal("y", Storage.getdata("showAds"));
         Host.Press(Host.Find("OverlayResultPrefab"), "close", null);
         Assert.True(Play.InScene("DashboardScene"));
+        Assert.True(Play.Until(() => Storage.getdata("showAds") == "n"));
         Assert.Empty(PlayerLoop.Errors);
         Play.Stop();
     }

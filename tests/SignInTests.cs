@@ -78,14 +78,14 @@ public class SignInTests
     }
 
     [Fact]
-    public void WithTheServerDownTheRouterOpensTheInternetSceneWhichReturnsToTheRouter()
+    public void ADisconnectReturnsToTheRouterWhichWithTheServerDownOpensTheInternetScene()
     {
         Play.SignIn("down");
         Assert.True(Play.InScene("DashboardScene"));
         Play.StopServer();
         try
         {
-            Play.Start("down", wipe: false);
+            Assert.True(Play.InScene("RouterScene"));
             Assert.True(Play.InScene("InternetScene"));
             Assert.True(Play.InScene("RouterScene"));
         }
