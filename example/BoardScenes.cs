@@ -177,7 +177,7 @@ public static partial class Host
         var orc = g.GetComponent<OverlayResultController>();
         orc.StarArea = Go("StarArea", g);
         for (int i = 0; i < 3; i++) Go("slot" + i, orc.StarArea).transform.localPosition = new Vector3(i - 1, 0, 0);
-        orc.StarPrefab = Asset("StarPrefab"); // last: loading a prefab ends this one's building
+        orc.StarPrefab = Asset("StarPrefab");
         return g;
     }
 

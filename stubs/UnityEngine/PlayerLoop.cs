@@ -60,9 +60,10 @@ namespace UnityEngine
         /// <summary>Builds an asset (a prefab): its objects are not in the scene and do not wake.</summary>
         internal static GameObject BuildPrefab(string name)
         {
+            bool outer = buildingAsset;
             buildingAsset = true;
             try { return prefabBuilders.TryGetValue(name, out var b) ? b() : new GameObject(name); }
-            finally { buildingAsset = false; }
+            finally { buildingAsset = outer; }
         }
 
         /// <summary>Destroys every object that was not kept and builds the named scene; its objects
