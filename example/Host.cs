@@ -18,17 +18,21 @@ public static partial class Host
         PlayerLoop.LoadScene("MainScene");
     }
 
-    /// <summary>Every builder: one per scene, one per prefab.</summary>
+    /// <summary>Every builder: one per scene (the board and result scenes also serve their _ipad
+    /// twins), one per prefab.</summary>
     public static void Register()
     {
         foreach (var m in typeof(Host).GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
         {
-            if (m.Name.StartsWith("Scene_")) PlayerLoop.RegisterScene(m.Name.Substring(6), (Action)m.CreateDelegate(typeof(Action)));
+            if (m.Name.StartsWith("Scene_"))
+            {
+                string scene = m.Name.Substring(6);
+                var build = (Action)m.CreateDelegate(typeof(Action));
+                PlayerLoop.RegisterScene(scene, build);
+                if (scene is "BoardScene1" or "BoardScene2" or "ResultScene") PlayerLoop.RegisterScene(scene + "_ipad", build);
+            }
             if (m.Name.StartsWith("Prefab_")) PlayerLoop.RegisterPrefab(m.Name.Substring(7), (Func<GameObject>)m.CreateDelegate(typeof(Func<GameObject>)));
         }
-        foreach (var scene in new[] { "BoardScene1", "BoardScene2", "ResultScene" })
-            if (typeof(Host).GetMethod("Scene_" + scene, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic) is var m && m != null)
-                PlayerLoop.RegisterScene(scene + "_ipad", (Action)m.CreateDelegate(typeof(Action)));
     }
 
     /// <summary>Runs one typed line; answers what it did.</summary>

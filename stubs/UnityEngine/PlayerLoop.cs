@@ -249,12 +249,6 @@ namespace UnityEngine
             coroutines.RemoveAll(r => r.owner == c);
         }
 
-        /// <summary>Sends OnApplicationPause(paused) to every live script, as the OS would.</summary>
-        public static void Pause(bool paused)
-        {
-            foreach (var c in live.ToList()) if (c.awoken && !c.destroyed) Call(c, "OnApplicationPause", new object[] { paused });
-        }
-
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator e)
         {
             var r = new Routine { owner = owner };
