@@ -211,7 +211,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void APlayerWhoReconnectsIsPutBackIntoTheGameWithTheDoubleItWasAsked()
+    public void APlayerWhoReconnectsIsPutBackIntoTheGameWithTheDoubleItWasAskedAndItsTurnFromItsStart()
     {
         using var peer = Match("recover");
         TurnOf(peer, mine: false);
@@ -229,6 +229,22 @@ public class BoardTests
         Assert.True(Play.Until(() => Text("chipsTable") == GameUtils.formatLevelCoin(200)));
         peer.Say("game", "msg", "dicePlayed");
         Assert.True(Play.Until(() => Host.Find("Board/p2/SmokePrefab") != null));
+
+        // Back in the middle of its own turn, it plays that turn again from its start with the whole roll.
+        peer.Say("game", "msg", "movesDone");
+        var turn = peer.Next("game", "playing");
+        Assert.True(Play.Until(() => Game.isRoundUser()));
+        if (Game.allAmount != 0) Host.Tap(Host.Find("Dice0"));
+        Assert.True(Play.Until(() => CheckersManager.checkerList.Any(c => c.playable)));
+        Host.Tap(Checker(Game.getMovesPack()[0][0].checkerid));
+        Assert.NotEqual(Cols(turn["cm"]), Cols(peer.Next("game", "opponentPlayedChecker")["cm"]));
+        Play.Start("recover", wipe: false);
+        Assert.True(Play.InScene("BoardScene1"));
+        Assert.Equal(Cols(turn["cm"]), Cols(peer.Next("game", "opponentPlayedChecker")["cm"]));
+        Assert.Equal(Cols(turn["cm"]), Cols(Game.cm));
+        Assert.Equal(turn["dices"].ToString(), Game.dm.ToString());
+        FinishTurn();
+        Assert.Equal(Cols(Game.cm), Cols(peer.Next("game", "playing")["cm"]));
         Assert.Empty(PlayerLoop.Errors);
         Play.Stop();
     }

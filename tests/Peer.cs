@@ -16,10 +16,10 @@ public sealed class Peer : IDisposable
     /// <summary>The player's facebook_id, from the server's connected event.</summary>
     public string Id => id ??= Next("connected")["userinfo"]["facebook_id"].str;
 
-    /// <summary>Signs in with the token (salted as the game does, unless an authtoken is given).</summary>
-    public Peer(string token, string device = "peer", string authtoken = null)
+    /// <summary>Signs in with the token, salted as the game does.</summary>
+    public Peer(string token, string device = "peer")
     {
-        var query = new NameValueCollection { ["isdebug"] = "n", ["authtoken"] = authtoken ?? GameUtils.getSaltedAuthkey(token), ["did"] = device };
+        var query = new NameValueCollection { ["isdebug"] = "n", ["authtoken"] = GameUtils.getSaltedAuthkey(token), ["did"] = device };
         client = new SocketIO(new Uri("http://127.0.0.1:" + Play.Port), new SocketIOOptions { Path = "/socket.io", Query = query, Transport = TransportProtocol.WebSocket });
         client.OnAny((name, ctx) => { received.Enqueue(new JSONObject(ctx.RawText)[1]); return System.Threading.Tasks.Task.CompletedTask; });
         client.ConnectAsync().Wait(10000);

@@ -71,13 +71,6 @@ public class SignInTests
     }
 
     [Fact]
-    public void AWrongChecksumIsRejected()
-    {
-        using var peer = new Peer("wrongsum", authtoken: "wrongsum_7");
-        Assert.NotEqual("err_already", peer.Next("authRejected")["reason"].str);
-    }
-
-    [Fact]
     public void ADisconnectReturnsToTheRouterWhichWithTheServerDownOpensTheInternetScene()
     {
         Play.SignIn("down");

@@ -98,6 +98,13 @@ function gameInfo(g, i, state) {
     doublingRequestTime: DOUBLING_TIME, level: { id: g.levelId, time: g.level.time, coins: g.level.coins },
     myProfile: { coins: me.coins, experience: me.experience }, opponentProfile: profile(g.players[1 - i]) };
 }
+// A player on turn who comes back starts the turn again from its first position with the whole
+// roll; the opponent is sent that position as any checker played.
+function resumeTurn(g, i) {
+  if (i !== g.roundUser || !g.turnCm || g.cm === g.turnCm) return;
+  g.cm = g.turnCm;
+  send(g.players[1 - i], { type: 'game', state: 'opponentPlayedChecker', cm: g.cm });
+}
 const recovered = (g, i) => ({ ...gameInfo(g, i, 'recovered'), dices: g.dices, roundvars: roundvars(g),
   doubleAmounts: g.dreq ? g.dreq.amounts : amounts(g), levelCoinsAmount: g.stake });
 
@@ -113,7 +120,7 @@ function startGame(a, b, levelId) {
   g.timer = setTimeout(() => turn(g, g.roundUser, g.dices), START_DELAY);
 }
 function turn(g, who, dices) {
-  Object.assign(g, { roundUser: who, dices: dices || roll(), dicePlayed: false, dreq: null, turnAt: Date.now() });
+  Object.assign(g, { roundUser: who, dices: dices || roll(), dicePlayed: false, dreq: null, turnAt: Date.now(), turnCm: g.cm });
   g.turns++;
   gameEvent(g, 'playing', { roundUser: who, roundvars: roundvars(g), doubleAmounts: amounts(g), dices: g.dices, cm: g.cm });
   log('game', g.id, 'turn', g.turns, 'user', who, 'dice', g.dices.join(','));
@@ -356,7 +363,11 @@ io.on('connection', socket => {
   socket.emit('serverEvent', { type: 'connected', version: settings.version, userinfo: { facebook_id: u.facebook_id,
     first_name: u.first_name, last_name: u.last_name, country: u.country } });
   socket.emit('serverEvent', posture(u));
-  if (u.game) socket.emit('serverEvent', recovered(u.game, u.game.players.indexOf(u)));
+  if (u.game) {
+    const i = u.game.players.indexOf(u);
+    resumeTurn(u.game, i);
+    socket.emit('serverEvent', recovered(u.game, i));
+  }
   socket.on('clientEvent', d => {
     if (typeof d === 'string') try { d = JSON.parse(d); } catch { return; }
     if (u.socket !== socket || !d || !Object.hasOwn(handlers, d.type)) return;
