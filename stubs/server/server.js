@@ -368,7 +368,10 @@ io.on('connection', socket => {
     resumeTurn(u.game, i);
     socket.emit('serverEvent', recovered(u.game, i));
   }
-  socket.on('clientEvent', d => {
+  // Read as a middleware, which runs as the packet arrives: socket.io's own dispatch waits a tick and
+  // drops an event when the client's disconnect came in the same read.
+  socket.use(([name, d]) => {
+    if (name !== 'clientEvent') return;
     if (typeof d === 'string') try { d = JSON.parse(d); } catch { return; }
     if (u.socket !== socket || !d || !Object.hasOwn(handlers, d.type)) return;
     handlers[d.type](u, d);
