@@ -21,13 +21,14 @@ public class AdmobManager : MonoBehaviour {
 	private static void onAdsClosedSilence () {}
 
 	/// <summary>
-	/// The old ad's close handler is detached before replacing it so a stale ad cannot raise
-	/// onAdsClosed.
+	/// The old ad's close handler is detached and the ad destroyed before replacing it, so a stale
+	/// ad cannot raise onAdsClosed or keep its resources.
 	/// </summary>
 	public static void reload () {
 
 		if (interstitial != null) {
 			interstitial.OnAdClosed -= HandleInterstitialClosed;
+			interstitial.Destroy ();
 		}
 
 		string adUnitId = "ca-app-pub-XXXXXXXXXXXXXXXX/XXXXXXXXXX";

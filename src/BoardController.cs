@@ -328,7 +328,7 @@ public class BoardController : MonoBehaviour {
 			// Listeners are dropped first so no late move or dice message acts on a finished game.
 			disable ();
 			dm.die ();
-			DOVirtual.DelayedCall (1f, getReadyForShift);
+			DOVirtual.DelayedCall (1f, getReadyForShift).SetId ("pyt");
 		}
 	}
 

@@ -69,6 +69,8 @@ public class CheckerController : MonoBehaviour {
 				this.transform.localPosition = new Vector3(this.transform.localPosition.x, this.transform.localPosition.y, CheckersManager.checkerZ);
 				isMoving = true;
 
+				// A move still running is stopped first, so its OnComplete does not end this one.
+				this.transform.DOKill ();
 				dot = this.transform.DOLocalMove (new Vector3 (lastpt.x, lastpt.y, CheckersManager.checkerZ), 0.7f, false)
 					.SetEase (Ease.OutQuart).SetId ("checkerReposition")
 					.OnComplete (() => {

@@ -17,7 +17,7 @@ public class CounterAreaController : MonoBehaviour {
 
 	void init() {
 		// The masker stays full for 3 s before it starts to unfill.
-		DOVirtual.DelayedCall(3.0f, remove, true);
+		DOVirtual.DelayedCall(3.0f, remove, true).SetId("cac");
 	}
 
 	void remove() {

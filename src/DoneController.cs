@@ -40,7 +40,10 @@ public class DoneController : MonoBehaviour
 
         isDisabled = false;
 
-        // Restore what hide() changed (position, alpha, tilt); zero durations apply at once.
+        // Stop a hide() still running, then restore what it changed (position, alpha, tilt); zero
+        // durations apply at once.
+        transform.DOKill();
+        gameObject.GetComponent<SpriteRenderer>().DOKill();
         transform.localPosition = pos;
         gameObject.GetComponent<SpriteRenderer>().DOFade(1f,0f);
         transform.localScale = new Vector3(0, 0);

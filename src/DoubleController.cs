@@ -56,8 +56,10 @@ public class DoubleController : MonoBehaviour
 
 		isDisabled = false;
 
-		// hide() left the button moved, rotated and faded, so all three are reset before scaling
-		// up.
+		// hide() left the button moved, rotated and faded (or is still doing so), so its tweens are
+		// stopped and all three are reset before scaling up.
+		button.transform.DOKill ();
+		button.GetComponent<SpriteRenderer>().DOKill ();
 		button.transform.localPosition = pos;
 		button.GetComponent<SpriteRenderer>().DOFade (1, 0);
 		

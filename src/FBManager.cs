@@ -130,8 +130,8 @@ public class FBManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Only one paged fetch runs at a time; the flag is cleared only when the last page arrives, so
-	/// a page that fails leaves it set and blocks later calls.
+	/// Only one paged fetch runs at a time; the flag is cleared when the last page arrives or a page
+	/// fails, so a later call can fetch again.
 	/// </summary>
 	public static void getFriends (string authkey) {
 
@@ -171,6 +171,8 @@ public class FBManager : MonoBehaviour {
 				onFBFriendsFetched ();
 			}
 
+		} else {
+			hasFriendsFetching = false;
 		}
 
 	}
@@ -209,10 +211,12 @@ public class FBManager : MonoBehaviour {
 		if (response != null && response.DataAsTexture2D != null) {
 			string fbid = (string) request.Tag;
 			// Two requests for the same id can both complete, so the first sprite wins and the
-			// second texture is not cached.
+			// second texture is destroyed.
 			if (!avatarList.ContainsKey (fbid)) {
 				// The rect assumes a 128x128 texture, matching the width and height requested.
 				avatarList.Add(fbid, Sprite.Create(response.DataAsTexture2D, new Rect(0, 0, 128, 128), new Vector2(0, 0)));
+			} else {
+				Destroy (response.DataAsTexture2D);
 			}
 			onAvatarArrived (fbid, avatarList [fbid]);
 		}
@@ -238,6 +242,8 @@ public class FBManager : MonoBehaviour {
 			if (!lowResAvatarList.ContainsKey (fbid)) {
 				// The rect assumes a 32x32 texture, matching the width and height requested.
 				lowResAvatarList.Add(fbid, Sprite.Create(response.DataAsTexture2D, new Rect(0, 0, 32, 32), new Vector2(0, 0)));
+			} else {
+				Destroy (response.DataAsTexture2D);
 			}
 			onLowResAvatarArrived (fbid, lowResAvatarList [fbid]);
 		}
@@ -294,6 +300,8 @@ public class FBManager : MonoBehaviour {
 			} else {
 				onShareGamePhoto ("success");
 			}
+		} else {
+			onShareGamePhoto ("error");
 		}
 
 	}

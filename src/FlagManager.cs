@@ -24,7 +24,7 @@ public class FlagManager : MonoBehaviour
             if (UserFlagSprite == null) {
 				createUserSprite ();
 			} else if (UserFlagSprite.name != User.country.Replace (" ", "-")) {
-				Destroy (UserFlagSprite.texture);
+				Destroy (UserFlagSprite);
                 createUserSprite();
 			}
 
@@ -50,7 +50,7 @@ public class FlagManager : MonoBehaviour
             if (OpponentSprite == null) {
 				createOpponentSprite ();
 			} else if (OpponentSprite.name != Game.opponent.country.Replace (" ", "-")) {
-				Destroy (OpponentSprite.texture);
+				Destroy (OpponentSprite);
                 createOpponentSprite();
 			}
 

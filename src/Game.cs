@@ -202,7 +202,7 @@ public class Game
 				custom = true;
 			}
 
-			if (goodPack.Count == 1) {
+			if (goodPack.Count > 0) {
 				movesPack = goodPack;
 			}
 		}

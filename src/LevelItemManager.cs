@@ -107,6 +107,7 @@ public class LevelItemManager : MonoBehaviour
     {
         if (text == "select")
         {
+            levelNameText.text = levelName;
             selectbutton.SetActive(true);
             addbutton.SetActive(false);
         } else

@@ -111,6 +111,7 @@ public class LevelSelectController : MonoBehaviour
 		SA.Analytics.Google.Manager.Client.SendScreenHit("LevelScene");
 		Canvas.SetActive(true);
 		spm.enable ();
+		maxAvailableLevelIndex = -1;
 		int min = 0;
 		// When challenging a friend both players must cover the stake, so the lower of the two
 		// balances decides which levels unlock.

@@ -235,15 +235,15 @@ public class MatchingController : MonoBehaviour
 	{	
 		DOTween.Kill ("tweenmatching");
 		NetworkManager.onServer -= onServer;
-		// A challenger who leaves after the request went out sends both abortDirectMatching and
-		// abortMatching; an accepting player sends neither.
+		// A challenger who leaves after the request went out sends abortDirectMatching, a random
+		// matcher abortMatching; an accepting player sends neither.
 		if (isMessageSent) {
 			if (User.hasDirectMatch) {
 				JSONObject sendData = new JSONObject (JSONObject.Type.OBJECT);
 				sendData.AddField ("type", "abortDirectMatching");
 				NetworkManager.say (sendData);
 			}
-			if (User.hasDirectMatchAccepted) {
+			if (User.hasDirectMatch || User.hasDirectMatchAccepted) {
 				// do not send any message
 			} else {
 				JSONObject sendData = new JSONObject (JSONObject.Type.OBJECT);

@@ -46,6 +46,7 @@ public class NetworkManager : MonoBehaviour
         onDisconnect += onDisconnectSilence;
         onServer += onServerEventSilence;
         onAppPaused += onAppPausedSilence;
+        onAuthRejected += onAuthRejectedSilence;
     }
     /// <summary>
     /// Runs on pause and resume alike: the socket is always torn down here and must be reopened by
@@ -106,6 +107,10 @@ public class NetworkManager : MonoBehaviour
     }
 
     private static void onAppPausedSilence()
+    {
+    }
+
+    private static void onAuthRejectedSilence(string reason)
     {
     }
     

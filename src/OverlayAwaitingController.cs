@@ -87,7 +87,7 @@ public class OverlayAwaitingController : MonoBehaviour
 		MonoBehaviour.Destroy (gameObject);
 	}
 
-	void onDestroy ()
+	void OnDestroy ()
 	{
 
 		DOTween.Kill ("overlayRaiseAwaiting", false);

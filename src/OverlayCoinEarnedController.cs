@@ -38,7 +38,7 @@ public class OverlayCoinEarnedController : MonoBehaviour
 		cover.SetActive (true);
 		background.GetComponent<Image> ().DOFade(0.7f, 0.5f).SetId(id);
 		wrapper.transform.position = new Vector3 (p3.transform.position.x, p3.transform.position.y, 0.0f);
-		wrapper.transform.DOLocalMove (new Vector3 (p0.transform.position.x, p0.transform.position.y, 0.0f), 0.5f).SetEase (Ease.OutQuart).SetId(id).OnComplete(enable);
+		wrapper.transform.DOMove (new Vector3 (p0.transform.position.x, p0.transform.position.y, 0.0f), 0.5f).SetEase (Ease.OutQuart).SetId(id).OnComplete(enable);
 		// Zero-length rotate and scale set the starting pose, which the following tweens animate
 		// back from.
 		wrapper.transform.DORotate (new Vector3(10.0f, 10.0f, 10.0f), 0.0f);

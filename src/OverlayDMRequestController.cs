@@ -49,7 +49,7 @@ public class OverlayDMRequestController : MonoBehaviour
     // awake()
     private void Awake()
     {
-        // Tween id unique to this instance, so DOTween.Kill in onDestroy stops only this panel's
+        // Tween id unique to this instance, so DOTween.Kill in OnDestroy stops only this panel's
         // tweens.
         id = "dmr" + GameUtils.getRandomString(9, 10);
     }
@@ -66,7 +66,7 @@ public class OverlayDMRequestController : MonoBehaviour
 
         wrapper.transform.position = new Vector3(p3.transform.position.x, p3.transform.position.y, 0);
 
-        wrapper.transform.DOLocalMove(new Vector3(p0.transform.position.x, p0.transform.position.y, 0), 0.5f, false).SetEase(Ease.OutQuart).SetId(id).OnComplete(enable);
+        wrapper.transform.DOMove(new Vector3(p0.transform.position.x, p0.transform.position.y, 0), 0.5f, false).SetEase(Ease.OutQuart).SetId(id).OnComplete(enable);
         // A zero-length tween snaps to the tilted pose before the next tween rotates it back, so
         // the panel always starts tilted.
         wrapper.transform.DORotate(new Vector3(10, 10, 10), 0);
@@ -113,11 +113,7 @@ public class OverlayDMRequestController : MonoBehaviour
         Game.opponent.experience = (int)Game.dmrequestData["opponent"]["experience"].f;
 
         DashboardMainController.selectedLevel = Game.dmrequestData["level"].str;
-        // Together with destroyMe this raises onDMRequestAccepted twice for one accept: once here
-        // and once when the close tween ends, since accepted is true and dmrequestData is still
-        // set.
-        onDMRequestAccepted();
-
+        // destroyMe raises onDMRequestAccepted once the close tween ends.
         close();
     }
 
@@ -169,7 +165,7 @@ public class OverlayDMRequestController : MonoBehaviour
         Destroy(this.gameObject);
     }
 
-    private void onDestroy()
+    private void OnDestroy()
     {
         DOTween.Kill(id);
     }

@@ -52,7 +52,7 @@ public class OverlayDailyBonusController : MonoBehaviour
 
         wrapper.transform.position = new Vector3(p3.transform.position.x, p3.transform.position.y, 0);
 
-        wrapper.transform.DOLocalMove(new Vector3(p0.transform.position.x, p0.transform.position.y, 0), 0.5f, false).SetEase(Ease.OutQuart).SetId(id).OnComplete(enable);
+        wrapper.transform.DOMove(new Vector3(p0.transform.position.x, p0.transform.position.y, 0), 0.5f, false).SetEase(Ease.OutQuart).SetId(id).OnComplete(enable);
         wrapper.transform.DORotate(new Vector3(10, 10, 10), 0);
         wrapper.transform.DORotate(new Vector3(0, 0, 0), 0.7f).SetEase(Ease.OutBack).SetId(id);
 
@@ -100,7 +100,7 @@ public class OverlayDailyBonusController : MonoBehaviour
         disable();
 
         // Only the move tween carries the id; the rotate, scale and fade tweens here are not
-        // killed by onDestroy.
+        // killed by OnDestroy.
         wrapper.transform.DOMove(p4.transform.position, 0.5f).SetEase(Ease.InCubic).SetId(id).OnComplete(destroyMe);
         wrapper.transform.DORotate(new Vector3(10, 10, 10), 0.5f).SetEase(Ease.OutQuart);
 
@@ -114,7 +114,7 @@ public class OverlayDailyBonusController : MonoBehaviour
         Destroy(this.gameObject);
     }
 
-    private void onDestroy()
+    private void OnDestroy()
     {
         DOTween.Kill(id);
     }

@@ -67,7 +67,7 @@ public class OverlayExperienceEarnedController : MonoBehaviour
 
         wrapper.transform.position = new Vector3(p3.transform.position.x, p3.transform.position.y, 0);
 
-        wrapper.transform.DOLocalMove(new Vector3(p0.transform.position.x, p0.transform.position.y, 0), 0.5f, false).SetEase(Ease.OutQuart).SetId(id).OnComplete(enable);
+        wrapper.transform.DOMove(new Vector3(p0.transform.position.x, p0.transform.position.y, 0), 0.5f, false).SetEase(Ease.OutQuart).SetId(id).OnComplete(enable);
         wrapper.transform.DORotate(new Vector3(10, 10, 10), 0);
         wrapper.transform.DORotate(new Vector3(0, 0, 0), 0.7f).SetEase(Ease.OutBack).SetId(id);
 
@@ -125,7 +125,7 @@ public class OverlayExperienceEarnedController : MonoBehaviour
         Destroy(this.gameObject);
     }
 
-    private void onDestroy()
+    private void OnDestroy()
     {
         DOTween.Kill(id);
     }

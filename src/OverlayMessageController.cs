@@ -49,7 +49,7 @@ public class OverlayMessageController : MonoBehaviour
 
         wrapper.transform.position = new Vector3(p3.transform.position.x, p3.transform.position.y, 0);
 
-        wrapper.transform.DOLocalMove(new Vector3(p0.transform.position.x, p0.transform.position.y, 0), 0.5f, false).SetEase(Ease.OutQuart).SetId(id).OnComplete(enable);
+        wrapper.transform.DOMove(new Vector3(p0.transform.position.x, p0.transform.position.y, 0), 0.5f, false).SetEase(Ease.OutQuart).SetId(id).OnComplete(enable);
         wrapper.transform.DORotate(new Vector3(10, 10, 10), 0);
         wrapper.transform.DORotate(new Vector3(0, 0, 0), 0.7f).SetEase(Ease.OutBack).SetId(id);
 
@@ -91,7 +91,7 @@ public class OverlayMessageController : MonoBehaviour
         disable();
 
         wrapper.transform.DOMove(p4.transform.position, 0.5f).SetEase(Ease.InCubic).SetId(id).OnComplete(destroyMe);
-        // These tweens have no id, so onDestroy's Kill does not reach them.
+        // These tweens have no id, so OnDestroy's Kill does not reach them.
         wrapper.transform.DORotate(new Vector3(10, 10, 10), 0.5f).SetEase(Ease.OutQuart);
 
         closeButton.transform.DOScale(0, 0.5f).SetEase(Ease.OutQuart);
@@ -103,7 +103,7 @@ public class OverlayMessageController : MonoBehaviour
     {
         Destroy(this.gameObject);
     }
-    private void onDestroy()
+    private void OnDestroy()
     {
         DOTween.Kill(id);
     }

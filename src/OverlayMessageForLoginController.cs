@@ -46,7 +46,7 @@ public class OverlayMessageForLoginController : MonoBehaviour
         // Popup starts at p3; z is forced to 0.
         wrapper.transform.position = new Vector3(p3.transform.position.x, p3.transform.position.y, 0);
 
-        wrapper.transform.DOLocalMove(new Vector3(p0.transform.position.x, p0.transform.position.y, 0), .5f, false).SetEase(Ease.OutQuart).SetId(id).OnComplete(enable);
+        wrapper.transform.DOMove(new Vector3(p0.transform.position.x, p0.transform.position.y, 0), .5f, false).SetEase(Ease.OutQuart).SetId(id).OnComplete(enable);
 
         // A zero-length tween makes the tilt show at once, then the next tween turns it back to
         // upright.

@@ -47,7 +47,7 @@ public class OverlayMessageForRouterController : MonoBehaviour {
 		background.GetComponent<Image> ().DOFade (0.4f, 0.5f);
 
 		wrapper.transform.position = new Vector3 (p3.transform.position.x, p3.transform.position.y, 0);
-		wrapper.transform.DOLocalMove (new Vector3 (p0.transform.position.x, p0.transform.position.y, 0), 0.5f).SetEase(Ease.OutQuart).SetId(id).OnComplete(enable);
+		wrapper.transform.DOMove (new Vector3 (p0.transform.position.x, p0.transform.position.y, 0), 0.5f).SetEase(Ease.OutQuart).SetId(id).OnComplete(enable);
 		wrapper.transform.DORotate (new Vector3 (10, 10, 10), 0);
 		wrapper.transform.DORotate (new Vector3 (0, 0, 0), 0.7f).SetEase(Ease.OutBack).SetId(id);
 

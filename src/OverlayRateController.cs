@@ -75,7 +75,7 @@ public class OverlayRateController : MonoBehaviour {
         Destroy(gameObject);
     }
 
-    void onDestroy() {
+    void OnDestroy() {
         DOTween.Kill("overlayRate");
     }
 }

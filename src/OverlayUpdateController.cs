@@ -22,7 +22,7 @@ public class OverlayUpdateController : MonoBehaviour {
  public void build(GameObject p0, GameObject p3){
   // The cover blocks input until the slide-in finishes and enable() lifts it.
   cover.SetActive(true);
-  background.GetComponent<Image>().DOFade(0.6f, 0.8f).SetId("overlayResult");
+  background.GetComponent<Image>().DOFade(0.6f, 0.8f).SetId(id);
   wrapper.transform.position = p3.transform.position;
   wrapper.transform.DOMove(p0.transform.position, 0.5f).SetEase(Ease.OutQuart).SetId(id).OnComplete(enable);
   // Zero-duration tweens set the starting tilt and scale before easing back.

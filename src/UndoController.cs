@@ -37,7 +37,9 @@ public class UndoController : MonoBehaviour {
 		// Repeated show() calls are ignored so the pop-in does not restart.
 		if(!isDisabled) return;
 		isDisabled = false;
-		// Restores the position and alpha that hide() changed.
+		// Stops a hide() still running and restores the position and alpha that it changed.
+		transform.DOKill();
+		this.gameObject.GetComponent<SpriteRenderer>().DOKill();
 		this.transform.localPosition = pos;
 		this.gameObject.GetComponent<SpriteRenderer>().DOFade(1.0f, 0);
 		transform.localScale = new Vector3(0, 0);

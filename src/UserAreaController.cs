@@ -31,7 +31,7 @@ public class UserAreaController : MonoBehaviour
 	public void build()
 	{
 		// Gives the event a no-op subscriber so Invoke in buttonExitClicked does not throw when
-		// nobody else has subscribed; each build call adds another copy.
+		// nobody else has subscribed; OnDestroy removes it.
 		onWantToExit += new onWantToExitEvent(onWantToExitSilence);
 
 		opponentAvatarManager = opponent.GetComponent<AvatarManager>();
@@ -94,5 +94,10 @@ public class UserAreaController : MonoBehaviour
 	{
 		opponentAvatarManager.resume();
 		userAvatarManager.resume();
+	}
+
+	void OnDestroy()
+	{
+		onWantToExit -= onWantToExitSilence;
 	}
 }

@@ -39,7 +39,7 @@ public class BoardTests
 
     /// <summary>The rest of this player's turn as a person plays it: a checker that can move is
     /// tapped until none can, then Done.</summary>
-    static void FinishTurn()
+    static void FinishTurn(bool done = true)
     {
         Assert.True(Play.Until(() => CheckersManager.checkerList.Any(c => c.playable) || !Game.isRoundUser()));
         for (var packs = Game.getMovesPack(); packs.Count > 0 && Game.isRoundUser(); packs = Game.getMovesPack())
@@ -47,7 +47,7 @@ public class BoardTests
             Host.Tap(Checker(packs[0][0].checkerid));
             Play.Wait(0.8f);
         }
-        Host.Tap(Host.Find("Done"));
+        if (done) Host.Tap(Host.Find("Done"));
     }
 
     /// <summary>Plays turns (this player's by taps, the peer's by passing) until it is the wanted
@@ -128,8 +128,19 @@ public class BoardTests
         Play.Wait(1);
         Assert.Equal(CheckersManager.PointList[Engine.getNetColId(targets[0])].x, Checker(id).transform.position.x);
 
+        // The last move undone and played again at once: Done, just sent away, stands back in place.
+        FinishTurn(done: false);
+        var doneButton = Host.Find("Done");
+        var shown = doneButton.transform.localPosition;
+        Host.Tap(Host.Find("Undo"));
+        var again = Game.getMovesPack()[0][0];
+        Host.Drag(Checker(again.checkerid), Host.Find("Col" + again.to));
+        Play.Wait(1);
+        Assert.Equal(shown, doneButton.transform.localPosition);
+        Assert.Equal(1f, doneButton.GetComponent<SpriteRenderer>().color.a);
+
         // Done hands the board and the turn to the opponent.
-        FinishTurn();
+        Host.Tap(doneButton);
         var next = peer.Next("game", "playing");
         Assert.Equal(1 - Me, (int)next["roundUser"].n);
         Assert.Equal(Cols(Game.cm), Cols(next["cm"]));

@@ -281,12 +281,17 @@ public class DashboardTests
         int bonus = User.dailyBonusAmount;
         Assert.Equal((User.dailyBonusDice1 + User.dailyBonusDice2) * 100, bonus);
         Open("Free");
+        // Off the origin, as a canvas is: the pop-ups come to rest at p0 all the same.
+        DashboardMainController.oac.transform.position = new Vector3(5, 3, 0);
         Press("Free", "buttonDailyBonusClicked");
         Assert.True(Play.Until(() => Host.Find("Dice0") != null));
         Play.Wait(0.6f);
         Host.Tap(Host.Find("Dice0"));
-        Assert.Equal(GameUtils.formatUserCoin(bonus), Popup<OverlayCoinEarnedController>().coinAmount.GetComponent<TextMeshProUGUI>().text);
+        var popup = Popup<OverlayCoinEarnedController>();
+        Assert.Equal(GameUtils.formatUserCoin(bonus), popup.coinAmount.GetComponent<TextMeshProUGUI>().text);
         Assert.Equal(5000 + bonus, User.coins);
+        Play.Wait(0.6f);
+        Assert.Equal(DashboardMainController.oac.p0.transform.position, popup.wrapper.transform.position);
 
         Press("Free", "buttonDailyBonusClicked");
         Assert.Equal(Localization.get("bonus_wait"), Popup<OverlayMessageController>().content.text);
@@ -353,6 +358,12 @@ public class DashboardTests
         Lose(broke, winner, "l3");
         Lose(broke, winner, "l3");
         SignIn("list");
+        // A friend list that could not be fetched is fetched again on the next visit.
+        System.Environment.SetEnvironmentVariable("BG_GRAPH_URL", "http://127.0.0.1:1");
+        Open("Friends");
+        Play.Wait(1);
+        System.Environment.SetEnvironmentVariable("BG_GRAPH_URL", "http://127.0.0.1:" + Play.Port);
+        Open("Back");
         Open("Friends");
         Assert.False(Row(broke).buttonPlay.gameObject.activeSelf);
         Assert.True(Row(winner).buttonPlay.gameObject.activeSelf);

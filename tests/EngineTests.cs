@@ -123,7 +123,7 @@ public class EngineTests
     }
 
     [Fact]
-    public void MovesPackKeepsTheOnlyFirstMoveThatLeavesTheOtherDiePlayable()
+    public void MovesPackKeepsOnlyTheFirstMovesThatLeaveTheOtherDiePlayable()
     {
         // 6 first brings checker 0 home, so checker 1 may then bear off with the 2; 2 first leaves
         // it outside home with 23 closed, and the 6 could not be played.
@@ -133,5 +133,11 @@ public class EngineTests
         Game.dices = new List<int> { 2, 6 };
         Assert.Equal("0:15>17(2) 0:15>21(6)", Text(Moves(cm, 0, 2, 6)));
         Assert.Equal("0:15>21(6)", Text(Game.getMovesPack()));
+
+        // Of three first moves, 0 onto 1 leaves both checkers before the closed 3 with the 2.
+        Game.cm = Board(new() { [0] = new[] { 0 }, [1] = new[] { 1 }, [3] = new[] { 15, 16 } });
+        Game.dices = new List<int> { 1, 2 };
+        Assert.Equal("0:0>1(1) 1:1>2(1) 0:0>2(2)", Text(Moves(Game.cm, 0, 1, 2)));
+        Assert.Equal("1:1>2(1) 0:0>2(2)", Text(Game.getMovesPack()));
     }
 }

@@ -55,7 +55,7 @@ namespace BestHTTP
                 try
                 {
                     using var answer = await client.SendAsync(message);
-                    response = new HTTPResponse(await answer.Content.ReadAsByteArrayAsync());
+                    response = new HTTPResponse(await answer.Content.ReadAsByteArrayAsync(), answer.IsSuccessStatusCode);
                 }
                 catch (Exception e) { error = e.GetBaseException().Message; }
                 PlayerLoop.Post(() =>
@@ -95,7 +95,10 @@ namespace BestHTTP
         Texture2D texture;
         bool decoded;
 
-        internal HTTPResponse(byte[] data) => this.data = data;
+        internal HTTPResponse(byte[] data, bool success) { this.data = data; IsSuccess = success; }
+
+        /// <summary>A 2xx status.</summary>
+        public bool IsSuccess { get; }
 
         public string DataAsText => Encoding.UTF8.GetString(data);
 

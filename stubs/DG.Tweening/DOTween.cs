@@ -131,8 +131,8 @@ namespace DG.Tweening
         internal static float Lerp(float a, float b, float k) => a + (b - a) * k;
         internal static Vector3 Lerp(Vector3 a, Vector3 b, float k) => a + (b - a) * k;
 
-        /// <summary>Stops the tweens with this id; with complete, each jumps to its end and its
-        /// OnComplete runs.</summary>
+        /// <summary>Stops the tweens with this id or target; with complete, each jumps to its end and
+        /// its OnComplete runs.</summary>
         public static int Kill(object id, bool complete = false) => Each(id, t =>
         {
             if (t.killed) return;
@@ -145,7 +145,7 @@ namespace DG.Tweening
 
         static int Each(object id, Action<Tween> action)
         {
-            var hit = tweens.FindAll(t => id != null && id.Equals(t.id));
+            var hit = tweens.FindAll(t => id != null && (id.Equals(t.id) || ReferenceEquals(id, t.target)));
             hit.ForEach(action);
             return hit.Count;
         }

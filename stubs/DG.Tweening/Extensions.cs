@@ -1,5 +1,6 @@
 // Stand-in for DOTween's settings and shortcut extensions (DG.Tweening): chained settings on a
-// tween, and tweens of a transform's position, scale and rotation and of a renderer's colour.
+// tween, and tweens of a transform's position, scale and rotation and of a renderer's colour, and
+// their kill.
 using System;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
@@ -45,6 +46,9 @@ namespace DG.Tweening
 
         static TweenerCore<float, float, FloatOptions> F(UnityEngine.Object target, DOGetter<float> get, DOSetter<float> set, float end, float duration) =>
             DOTween.Add(new TweenerCore<float, float, FloatOptions>(get, set, end, duration, DOTween.Lerp), target);
+
+        /// <summary>Stops the tweens of this transform or renderer.</summary>
+        public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
 
         static Vector3 Snap(Vector3 v, bool snapping) => snapping ? new Vector3(MathF.Round(v.x), MathF.Round(v.y), MathF.Round(v.z)) : v;
 
