@@ -361,7 +361,7 @@ public class DashboardTests
         // A friend list that could not be fetched is fetched again on the next visit.
         System.Environment.SetEnvironmentVariable("BG_GRAPH_URL", "http://127.0.0.1:1");
         Open("Friends");
-        Play.Wait(1);
+        Assert.True(Play.Until(() => !FBManager.hasFriendsFetching));
         System.Environment.SetEnvironmentVariable("BG_GRAPH_URL", "http://127.0.0.1:" + Play.Port);
         Open("Back");
         Open("Friends");
