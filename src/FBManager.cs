@@ -300,8 +300,6 @@ public class FBManager : MonoBehaviour {
 			} else {
 				onShareGamePhoto ("success");
 			}
-		} else {
-			onShareGamePhoto ("error");
 		}
 
 	}

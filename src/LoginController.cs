@@ -113,7 +113,7 @@ public class LoginController : MonoBehaviour
         {
             // After 5 empty answers polling stops and an error is shown, unless this answer carries
             // the token. The counter resets, so a later check starts a new round of 5.
-            if(counter>=5 && !(response.IsSuccess && response.DataAsText.Length > 10))
+            if(counter>=5 && response.DataAsText.Length <= 10)
             {
                 olac.openErrNoAnswer(Localization.get("login_noanswer_title"), Localization.get("login_noanswer_content"));
                 counter = 0;
@@ -122,9 +122,9 @@ public class LoginController : MonoBehaviour
             else
             {
                 string dd = response.DataAsText;
-                // A successful answer longer than 10 characters is taken as the access token. Any
-                // other means not ready yet, so the check is retried after 3 seconds.
-                if (response.IsSuccess && dd.Length > 10)
+                // Any answer longer than 10 characters is taken as the access token. A shorter one
+                // means not ready yet, so the check is retried after 3 seconds.
+                if (dd.Length > 10)
                 {
                     accessTokenFound(dd);
                     return;

@@ -55,7 +55,7 @@ namespace BestHTTP
                 try
                 {
                     using var answer = await client.SendAsync(message);
-                    response = new HTTPResponse(await answer.Content.ReadAsByteArrayAsync(), answer.IsSuccessStatusCode);
+                    response = new HTTPResponse(await answer.Content.ReadAsByteArrayAsync());
                 }
                 catch (Exception e) { error = e.GetBaseException().Message; }
                 PlayerLoop.Post(() =>
@@ -95,10 +95,7 @@ namespace BestHTTP
         Texture2D texture;
         bool decoded;
 
-        internal HTTPResponse(byte[] data, bool success) { this.data = data; IsSuccess = success; }
-
-        /// <summary>A 2xx status.</summary>
-        public bool IsSuccess { get; }
+        internal HTTPResponse(byte[] data) => this.data = data;
 
         public string DataAsText => Encoding.UTF8.GetString(data);
 
