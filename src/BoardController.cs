@@ -104,10 +104,10 @@ public class BoardController : MonoBehaviour {
 		forground.transform.localScale = new Vector3 (1, 1, 1);
 		// The width is used so the sprite spans the camera's visible width: view width =
 		// orthographic size * 2 * Screen.width / Screen.height.
-		float spriteHeight = foregroundSpriteRenderer.sprite.bounds.size.x;
+		float spriteWidth = foregroundSpriteRenderer.sprite.bounds.size.x;
 		double orthoHeight = cam.orthographicSize * 2.0f;
-		double scaleFactor = orthoHeight / Screen.height * Screen.width;
-		float scale = (float)(scaleFactor / spriteHeight);
+		double viewWidth = orthoHeight / Screen.height * Screen.width;
+		float scale = (float)(viewWidth / spriteWidth);
 		forground.transform.localScale = new Vector3 (scale, scale, scale);
 
 		forground.transform.localPosition = new Vector3 (0, 0, 0);

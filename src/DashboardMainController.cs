@@ -168,7 +168,7 @@ public class DashboardMainController : MonoBehaviour
 
         if (activeSections.Count != 0)
         {
-            GameObject gotoSection = activeSections.Last();
+            GameObject currentSection = activeSections.Last();
             // If the section is already in the stack, it is a backward move. The section and
             // everything above it are dropped, because the section is added again at the end.
             int i = -1;
@@ -188,12 +188,12 @@ public class DashboardMainController : MonoBehaviour
                 // Backward moves use the "p1" show paired with the "p2" hide. Forward moves use
                 // the opposite pairing.
                 section.GetComponent<DashboardSectionController>().show("p1", false);
-                gotoSection.GetComponent<DashboardSectionController>().hide("p2");
+                currentSection.GetComponent<DashboardSectionController>().hide("p2");
             }
             else
             {
                 section.GetComponent<DashboardSectionController>().show("p2", false);
-                gotoSection.GetComponent<DashboardSectionController>().hide("p1");
+                currentSection.GetComponent<DashboardSectionController>().hide("p1");
             }
 
         }

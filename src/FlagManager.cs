@@ -70,10 +70,10 @@ public class FlagManager : MonoBehaviour
     {
         // Spaces become hyphens to match the resource name; the sprite takes a fixed 64x64 area
         // from the bottom-left corner.
-        Texture2D foo = (Texture2D)Resources.Load("Textures/Flags/" + User.country.Replace(" ", "-"), typeof(Texture2D));
+        Texture2D flagTexture = (Texture2D)Resources.Load("Textures/Flags/" + User.country.Replace(" ", "-"), typeof(Texture2D));
 
-        if (foo != null) {
-            UserFlagSprite = Sprite.Create(foo, new Rect(0f, 0f, 64f, 64f),new Vector2(0, 0));
+        if (flagTexture != null) {
+            UserFlagSprite = Sprite.Create(flagTexture, new Rect(0f, 0f, 64f, 64f),new Vector2(0, 0));
             UserFlagSprite.name = User.country.Replace (" ", "-");
         } else {
             UserFlagSprite = null;
@@ -82,10 +82,10 @@ public class FlagManager : MonoBehaviour
 
     void createOpponentSprite()
     {
-        Texture2D foo = (Texture2D)Resources.Load("Textures/Flags/" + Game.opponent.country.Replace(" ", "-"), typeof(Texture2D));
+        Texture2D flagTexture = (Texture2D)Resources.Load("Textures/Flags/" + Game.opponent.country.Replace(" ", "-"), typeof(Texture2D));
 
-        if (foo != null) {
-            OpponentSprite = Sprite.Create(foo, new Rect(0f, 0f, 64f, 64f),new Vector2(0, 0));
+        if (flagTexture != null) {
+            OpponentSprite = Sprite.Create(flagTexture, new Rect(0f, 0f, 64f, 64f),new Vector2(0, 0));
             OpponentSprite.name = Game.opponent.country.Replace (" ", "-");
         } else {
             OpponentSprite = null;

@@ -49,9 +49,9 @@ public class GlareManager : MonoBehaviour
         }
         // With a total of 30 and 12 wasted, the fill starts at 0.4 and reaches 1 after 18 seconds.
         float from = 0 + wastedTime / totalTime;
-        float to = totalTime - wastedTime;
+        float remaining = totalTime - wastedTime;
         this.glareImage.fillAmount = from;
-        DOTween.To(() => this.glareImage.fillAmount, x => this.glareImage.fillAmount = x, 1f, to).SetEase(Ease.Linear).SetId(id).OnUpdate(this.updating);
+        DOTween.To(() => this.glareImage.fillAmount, x => this.glareImage.fillAmount = x, 1f, remaining).SetEase(Ease.Linear).SetId(id).OnUpdate(this.updating);
     }
 
     public void deactivate(bool instant = false)

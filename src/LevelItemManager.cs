@@ -103,9 +103,9 @@ public class LevelItemManager : MonoBehaviour
 		levelNameText.text = "<sprite=4>" + levelName;
 	}
 
-    public void changeButtonType (string text)
+    public void changeButtonType (string buttonType)
     {
-        if (text == "select")
+        if (buttonType == "select")
         {
             levelNameText.text = levelName;
             selectbutton.SetActive(true);

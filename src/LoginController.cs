@@ -121,12 +121,12 @@ public class LoginController : MonoBehaviour
             }
             else
             {
-                string dd = response.DataAsText;
+                string answer = response.DataAsText;
                 // Any answer longer than 10 characters is taken as the access token. A shorter one
                 // means not ready yet, so the check is retried after 3 seconds.
-                if (dd.Length > 10)
+                if (answer.Length > 10)
                 {
-                    accessTokenFound(dd);
+                    accessTokenFound(answer);
                     return;
                 }
                 else

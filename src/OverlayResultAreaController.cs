@@ -20,7 +20,7 @@ public class OverlayResultAreaController : MonoBehaviour {
  /// <summary>
  /// Plays the win or loss sound, then adds a new overlay instance; repeated calls stack overlays.
  /// </summary>
- public void openResult(int coinamount, int expamoint, bool iswin){
+ public void openResult(int coinamount, int expamount, bool iswin){
   if(iswin){
    SoundManagerHook.sm.play("victory", 1f);
   }else{
@@ -29,7 +29,7 @@ public class OverlayResultAreaController : MonoBehaviour {
   GameObject p = Instantiate(Resources.Load("Prefabs/OverlayResultPrefab", typeof(GameObject)), Vector3.zero, Quaternion.identity) as GameObject;
   // Passing false keeps the prefab's local layout relative to area instead of its world position.
   p.transform.SetParent(area.transform, false);
-  p.GetComponent<OverlayResultController>().build(rc, p0, p3, p4, coinamount, expamoint, iswin);
+  p.GetComponent<OverlayResultController>().build(rc, p0, p3, p4, coinamount, expamount, iswin);
  }
 
  public void openMessage(string title, string content){

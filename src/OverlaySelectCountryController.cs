@@ -65,7 +65,7 @@ public class OverlaySelectCountryController : MonoBehaviour {
     }
 
     void buildItems() {
-        int k = 0;
+        int countryIndex = 0;
         for (int i = 0; i < GameSettings.pack["countries"].Count; i++) {
             GameObject item = Instantiate(Resources.Load("Prefabs/CountryListItemPrefab", typeof(GameObject)), Vector3.zero, Quaternion.identity) as GameObject;
             item.transform.SetParent(Content.transform, false);
@@ -73,13 +73,13 @@ public class OverlaySelectCountryController : MonoBehaviour {
             // Remembers the current country's index so the list opens scrolled to it; with no
             // match it stays at the top.
             if (GameSettings.pack["countries"][i].str == User.country) {
-                k = i;
+                countryIndex = i;
             }
         }
         // Rows are 140 units; with 50 countries the content is 7000 tall, and index 12 scrolls to
         // 1680.
         Content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, 140 * GameSettings.pack["countries"].Count);
-        Content.GetComponent<RectTransform>().localPosition = new Vector3(0, 140 * k, 0);
+        Content.GetComponent<RectTransform>().localPosition = new Vector3(0, 140 * countryIndex, 0);
     }
 
     void enable() {

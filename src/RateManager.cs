@@ -11,15 +11,15 @@ public class RateManager : MonoBehaviour {
     /// </summary>
     public static bool isTimeForRate() {
 
-        bool score = false;
+        bool isTime = false;
 
         // A missing or empty value converts to 0, which never qualifies.
         int playedAmount = Convert.ToInt32(Storage.getdata("gamePlayedAmount"));
 
         if ((Storage.getdata("rateDone") == "n") && (freshWin) && ((playedAmount != 0) && (playedAmount % 2 == 0))) {
-            score = true;
+            isTime = true;
         }
 
-        return score;
+        return isTime;
     }
 }

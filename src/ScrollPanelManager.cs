@@ -87,7 +87,7 @@ public class ScrollPanelManager :  MonoBehaviour, IEventSystemHandler, IEndDragH
 			if(!isFound){
 				// Snaps only once the fling has slowed below 500 units/s.
 				if(Mathf.Abs(sr.velocity.x) < 500){
-					checkNeareastContentItem() ;
+					checkNearestContentItem() ;
 				}
 			}
 		}
@@ -109,22 +109,22 @@ public class ScrollPanelManager :  MonoBehaviour, IEventSystemHandler, IEndDragH
 			}
 		}
 
-		int returnVal = -1;
+		int largestScaleIndex = -1;
 		for(int a=0; a<contentItemsAmount; a++){
 			float valueAtIndex = contentItems[a].transform.localScale.x;
 			// Exact equality works because maxScale was copied from these same scale values. On a
 			// tie the last index wins, and the item that is the content's last child is skipped.
 			if(valueAtIndex == maxScale && contentItems[a].transform.GetSiblingIndex()!=content.transform.childCount-1){
-				returnVal = a ;
+				largestScaleIndex = a ;
 			}
 		}
-		if(returnVal != -1){
-			nearestContentItemIndex = returnVal ;
+		if(largestScaleIndex != -1){
+			nearestContentItemIndex = largestScaleIndex ;
 			lsc.updatedIndex() ;
 		}
 	}
 
-	void checkNeareastContentItem(){
+	void checkNearestContentItem(){
 		float nearestDiff = 1000000000f ;
 		for(int a=0; a<contentItemsAmount; a++){
 			float diff = Mathf.Abs(contentItems[a].transform.position.x - p0.transform.position.x) ;

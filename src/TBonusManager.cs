@@ -5,8 +5,8 @@ using DG.Tweening;
 using TMPro;
 
 /// <summary>
-/// Shows a countdown to the periodic bonus and flips to a "ready" state once daySeconds have passed
-/// since User.tbonustime.
+/// Shows a countdown to the periodic bonus and flips to a "ready" state once bonusPeriodSeconds
+/// have passed since User.tbonustime.
 /// </summary>
 public class TBonusManager : MonoBehaviour
 {
@@ -20,7 +20,7 @@ public class TBonusManager : MonoBehaviour
 	/// <summary>
 	/// 43200 seconds is twelve hours; diffInSeconds is measured against this window.
 	/// </summary>
-	double daySeconds = 43200;//43200
+	double bonusPeriodSeconds = 43200;//43200
 
 	void Awake()
 	{
@@ -36,7 +36,7 @@ public class TBonusManager : MonoBehaviour
 	void Start () 
 	{
 		// A tbonustime of 0 counts as ready regardless of elapsed time.
-		if ((diffInSeconds >= daySeconds) || (User.tbonustime == 0)) {
+		if ((diffInSeconds >= bonusPeriodSeconds) || (User.tbonustime == 0)) {
 			doReady(true);
 		} else {
 			rebuild();
@@ -76,7 +76,7 @@ public class TBonusManager : MonoBehaviour
 
 	void rebuild()
 	{
-		if ((diffInSeconds >= daySeconds) || (User.tbonustime == 0)) {
+		if ((diffInSeconds >= bonusPeriodSeconds) || (User.tbonustime == 0)) {
 			doReady(false);
 			SoundManagerHook.sm.play("bonus_arrived",0.5f);
 
@@ -86,10 +86,10 @@ public class TBonusManager : MonoBehaviour
 			User.tbonustime++;
 
 			// Remaining time, e.g. 43200 - 3600 elapsed = 39600 s shows as 11:00:00.
-			TimeSpan ts = TimeSpan.FromSeconds(daySeconds-diffInSeconds);
+			TimeSpan ts = TimeSpan.FromSeconds(bonusPeriodSeconds-diffInSeconds);
 			label.text = string.Format("{0:D2}:{1:D2}:{2:D2}", ts.Hours, ts.Minutes, ts.Seconds);
 
-			float val = ((float)diffInSeconds)/((float)daySeconds);
+			float val = ((float)diffInSeconds)/((float)bonusPeriodSeconds);
 
 			// Keeps a sliver of bar visible right after a claim; e.g. 100/43200 ≈ 0.0023 is raised
 			// to 0.005.
