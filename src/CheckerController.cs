@@ -111,7 +111,7 @@ public class CheckerController : MonoBehaviour {
 
 	private Vector3 getCollectedLastPosition (int netcolid) {
 
-		Vector3 lastpt = (Vector3)CheckersManager.PointList [netcolid];
+		Vector3 lastpt = CheckersManager.PointList [netcolid];
 		lastpt.z = seatid * -0.01f;
 
 		if (netcolid == 26) {
@@ -125,7 +125,7 @@ public class CheckerController : MonoBehaviour {
 
 	private Vector3 getCrackLastPosition (int netcolid) {
 
-		Vector3 lastpt = (Vector3)CheckersManager.PointList [netcolid];
+		Vector3 lastpt = CheckersManager.PointList [netcolid];
 		lastpt.z = seatid * -0.01f;
 
 		if (seatid % 2 == 0) {
@@ -141,7 +141,7 @@ public class CheckerController : MonoBehaviour {
 
 	private Vector3 getNormalLastPosition (int netcolid) {
 
-		Vector3 lastpt = (Vector3)CheckersManager.PointList [netcolid];
+		Vector3 lastpt = CheckersManager.PointList [netcolid];
 		lastpt.z = seatid * -0.01f;
 
 		float tpl = 0;

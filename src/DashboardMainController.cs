@@ -90,7 +90,7 @@ public class DashboardMainController : MonoBehaviour
         else if (type == "coinsBought")
         {
             SA.Analytics.Google.Manager.Client.SendEventHit("coins", "bought", User.facebook_id, User.coinsBoughtAmount, false);
-            SA.Analytics.Google.Manager.Client.SendTransactionHit(User.facebook_id, User.first_name, string.Empty, (float)User.coinsBoughtAmount, 0, 0);
+            SA.Analytics.Google.Manager.Client.SendTransactionHit(User.facebook_id, User.first_name, string.Empty, User.coinsBoughtAmount, 0, 0);
 
             oac.openCoinEarned(User.coinsBoughtAmount, Localization.get("coin_earned_bottom_buy"));
         }

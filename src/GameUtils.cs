@@ -91,10 +91,6 @@ public class GameUtils {
 
 	public static bool isOldIPhone()
 	{
-		bool isoldip = false;
-
-		isoldip = false;
-
-		return isoldip;
+		return false;
 	}
 }

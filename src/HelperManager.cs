@@ -64,7 +64,7 @@ public class HelperManager : MonoBehaviour
 				
 		int curSize = Game.cm [colid].Count;
 				
-		Vector3 v3 = (Vector3)CheckersManager.PointList [netCol];
+		Vector3 v3 = CheckersManager.PointList [netCol];
 				
 		// Columns 26 and 27 stack at a fixed 0.25 per checker, 26 upward and 27 downward.
 		if (netCol == 26) {

@@ -54,9 +54,7 @@ public class OverlayRateController : MonoBehaviour {
         Storage.setdata("rateDone", "y");
         Storage.save();
 
-        string link = "";
-        link = GameSettings.pack["storeLinks"]["android"].str;
-        Application.OpenURL(link);
+        Application.OpenURL(GameSettings.pack["storeLinks"]["android"].str);
     }
 
     public void close() {

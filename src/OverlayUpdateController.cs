@@ -42,9 +42,7 @@ public class OverlayUpdateController : MonoBehaviour {
  }
  
  public void updateButtonClicked(){
-  string storeURL = "itms-apps://itunes.apple.com/app/idAPP_ID";
-  storeURL = GameSettings.pack["storeLinks"]["android"].str; 
-  Application.OpenURL(storeURL);
+  Application.OpenURL(GameSettings.pack["storeLinks"]["android"].str);
  } 
 
  void OnDestroy(){

@@ -57,7 +57,7 @@ public class ScrollPanelManager :  MonoBehaviour, IEventSystemHandler, IEndDragH
 	/// </summary>
 	public void shiftTo(int itemIndex){
 		Vector2 contentPos = (Vector2)contentItems[itemIndex].transform.localPosition ;
-		content.transform.DOLocalMove((Vector3)new Vector2(-contentPos.x,content.transform.localPosition.y),0.7f).SetEase(Ease.OutQuart).SetId("scrolltween") ;
+		content.transform.DOLocalMove(new Vector2(-contentPos.x,content.transform.localPosition.y),0.7f).SetEase(Ease.OutQuart).SetId("scrolltween") ;
 
 		nearestContentItemIndex = itemIndex ;
 		// isFound stops Update from snapping again until the next drag clears it.

@@ -6,7 +6,7 @@ public class SoundManagerHook : MonoBehaviour {
 
  void Awake(){
   // Needs a GameObject named "SoundManager" in the scene.
-  sm =  GameObject.Find("SoundManager").gameObject.GetComponent<SoundManager>();
+  sm =  GameObject.Find("SoundManager").GetComponent<SoundManager>();
  }
 
  void OnDestroy(){

@@ -23,8 +23,7 @@ public class Storage : MonoBehaviour {
 		}
 
 
-		string fd=File.ReadAllText(path,Encoding.UTF8);
-		pack = new JSONObject(fd);
+		pack = new JSONObject(File.ReadAllText(path,Encoding.UTF8));
 	}
 	
 	public static void setdata(string key,string value){
