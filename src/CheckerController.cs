@@ -146,7 +146,7 @@ public class CheckerController : MonoBehaviour {
 
 		float tpl = 0;
 
-		// When a column holds fewer than CleanCheckerAmountPerColumn, checkers are squeezed by tpl
+		// When a column fits fewer than CleanCheckerAmountPerColumn, checkers are squeezed by tpl
 		// so the clean count fits ColHeight; tpl is clamped to zero.
 		if (CheckersManager.MaxCheckerAmountPerColumn < CheckersManager.CleanCheckerAmountPerColumn) {
 			tpl = CheckersManager.CheckerWidth - (CheckersManager.ColHeight / CheckersManager.CleanCheckerAmountPerColumn);

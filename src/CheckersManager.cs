@@ -250,8 +250,7 @@ public class CheckersManager : MonoBehaviour
              if(checker.playable && gesture.pickedObject==checker.gameObject)
              {
                 Vector3 pos = gesture.GetTouchToWorldPoint(gesture.position);
-                // Z is fixed at -1 so the dragged checker stays at the same depth as placed ones
-                // (checkerZ).
+                // Z is fixed at -1 (checkerZ's starting value), in front of the resting checkers.
                 checker.gameObject.transform.localPosition = new Vector3(pos.x,pos.y, -1);
              }
          }

@@ -45,9 +45,9 @@ public class DashboardController : MonoBehaviour {
 			Wallet.receipt = null;
 		}
 
-		// An interstitial is shown only when none of the wallet messages above was handled, and
-		// "showAds" is set to "n" so it is shown at most once per finished game; the board scene
-		// sets the flag back to "y".
+		// The wallet fields are cleared above, so "showAds" and a loaded ad decide. It is set to
+		// "n" so an interstitial is shown at most once per finished game; the board scene sets the
+		// flag back to "y".
 		if (!Wallet.videoReward && Wallet.receiptFailed == null && Wallet.receipt == null && Storage.getdata("showAds") == "y" && AdmobManager.interstitial.IsLoaded ()) {
 			Storage.setdata ("showAds", "n");
 			AdmobManager.interstitial.Show ();

@@ -71,7 +71,7 @@ public class DoneController : MonoBehaviour
     {
         EasyTouch.On_TouchUp -= onTap;
 
-        // Stops any "bac"-tagged tweens still running on this destroyed transform.
+        // Stops every "bac"-tagged tween, also those of the Double and Undo buttons.
         DOTween.Kill("bac");
     }
 }

@@ -73,7 +73,7 @@ public class HelperManager : MonoBehaviour
 			v3.y -= curSize * 0.25f;
 		} else {
 					
-			// f is how much spacing shrinks when a column must hold more than the clean amount.
+			// f is how much spacing shrinks when a column fits fewer than the clean amount.
 			if (CheckersManager.MaxCheckerAmountPerColumn < CheckersManager.CleanCheckerAmountPerColumn) {
 				f = CheckersManager.CheckerWidth - CheckersManager.ColHeight / CheckersManager.CleanCheckerAmountPerColumn;
 			}
@@ -81,8 +81,8 @@ public class HelperManager : MonoBehaviour
 			if (f < 0)
 				f = 0;
 					
-			// z counts checkers past the clean amount, e.g. clean 5 and 6 checkers gives z = 2;
-			// zero when the column is below it.
+			// z counts the seats from the clean amount on, the marker's own included, e.g. clean 5
+			// and 6 checkers gives z = 2; zero when the column is below it.
 			int z = (curSize - (CheckersManager.CleanCheckerAmountPerColumn - 1));
 			if (z < 0)
 				z = 0;

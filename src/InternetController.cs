@@ -38,8 +38,8 @@ public class InternetController : MonoBehaviour
 
     void Update()
     {
-        // Starts one new ping per interval of 1 second until any ping answers. Nothing happens
-        // until init runs 0.5 seconds after Start.
+        // Adds a ping each frame until nextTime catches up with Time.time, then one per second,
+        // until any ping answers. Nothing happens until init runs 0.5 seconds after Start.
         if (Time.time >= nextTime && !networkOK && isInitted)
         {
             pings.Add(new Ping("203.0.113.10"));

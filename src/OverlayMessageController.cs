@@ -44,7 +44,7 @@ public class OverlayMessageController : MonoBehaviour
         content.text = _content;
 
         cover.SetActive(true);
-        // The backdrop fades to 0.6, lighter than the 0.7 used by the other pop-ups.
+        // The backdrop fades to 0.6.
         background.GetComponent<Image>().DOFade(0.6f, 0.5f);
 
         wrapper.transform.position = new Vector3(p3.transform.position.x, p3.transform.position.y, 0);

@@ -31,7 +31,7 @@ public class ShopController : MonoBehaviour
             barManagers.Add(bars.transform.GetChild(i).gameObject.GetComponent<AddCoinBarManager>());
         }
         // Reversed to match buildContent, which writes tiers from last to first, so that
-        // barManagers[i] lines up with the i-th displayed row.
+        // barManagers[i] lines up with tier i of prices.
         barManagers.Reverse();
     }
 
